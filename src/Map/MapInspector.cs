@@ -60,7 +60,7 @@ public abstract class MapInspector {
     }
 
     public static float DistanceToLine(Vector3 lineTo, Vector3 lineFrom, Vector3 point) {
-        return Vector3.Cross(lineTo - lineFrom, point - lineFrom).magnitude;
+        return Vector3.Cross(lineTo - lineFrom, point - lineFrom).magnitude / (lineTo - lineFrom).magnitude;
     }
 
     public static bool isMapPassable(Vector3 position) {

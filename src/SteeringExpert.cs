@@ -564,9 +564,13 @@ class SteeringExpert : AbstractUnitControlExpert {
             }
         }
 
-        // The chosen polygon, or null, is stored so it reserves the polygon and clears any old
-        // entry.
-        unitToPolygon[unit] = target;
+        // The chosen polygon is stored so it reserves the polygon. With none, the old entry is
+        // cleared: a null entry would break the readers of this map.
+        if (target == null) {
+            unitToPolygon.Remove(unit);
+        } else {
+            unitToPolygon[unit] = target;
+        }
         return target;
     }
 

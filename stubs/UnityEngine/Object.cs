@@ -98,8 +98,14 @@ public sealed class GameObject : Object {
         all.Add(this);
     }
 
+    /// <summary>
+    /// Components added while the object was inactive wake when it becomes active, as in Unity.
+    /// </summary>
     public void SetActive(bool value) {
         activeSelf = value;
+        foreach (Component component in components.ToArray()) {
+            wake(component);
+        }
     }
 
     public T AddComponent<T>() where T : Component {
@@ -119,10 +125,15 @@ public sealed class GameObject : Object {
                 field.SetValue(component, new GUIStyle());
             }
         }
-        if (activeSelf) {
+        wake(component);
+        return component;
+    }
+
+    private void wake(Component component) {
+        if (activeSelf && !component.awake) {
+            component.awake = true;
             Host.send(component, "Awake");
         }
-        return component;
     }
 
     public T GetComponent<T>() {
@@ -146,6 +157,7 @@ public sealed class GameObject : Object {
 public class Component : Object {
 
     public GameObject gameObject { get; internal set; }
+    internal bool awake;
 
     public Transform transform {
         get { return gameObject.transform; }

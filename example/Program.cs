@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class Program : EventObserver {
 
-    private const float FRAME = 0.05f;
+    private const float FRAME = 0.1f;
     private const int MAX_FRAMES = 40000;
 
     private int unitsProduced;
@@ -32,16 +32,17 @@ public class Program : EventObserver {
         Scenes.battle();
         for (int frame = 1; frame <= MAX_FRAMES && Object.FindObjectOfType<GameOverScreen>() == null; frame++) {
             Host.runFrame(FRAME);
-            if (frame == 60 || frame == 1200) {
+            if (frame == 30 || frame == 600) {
                 Console.WriteLine("== GUI pass at game time " + GameTime.timeElapsed.ToString("0.0") + " s");
                 Host.runGUI();
             }
-            if (frame % 400 == 0) {
+            if (frame % 200 == 0) {
                 account.report();
             }
         }
         Console.WriteLine("== Game over after " + GameTime.timeElapsed.ToString("0.0") + " s of game time");
         Host.runGUI();
+        Console.WriteLine("== Campaign levels completed: " + Campaign.getCurrent().levelsCompleted);
     }
 
     private void report() {

@@ -15,13 +15,13 @@ public static class Scenes {
     /// Six regions of 10 by 10, three wide and two high, with a wall between the two lower left
     /// ones that paths must go around.
     /// </summary>
-    public static readonly float[] magnitudes = { 0.6f, 0.4f, 0.8f, 0.8f, 0.4f, 0.6f };
+    public static readonly float[] magnitudes = { 0.2f, 0.4f, 0.8f, 0.8f, 0.4f, 0.2f };
 
     public static void battle() {
         manager();
         map();
-        player("Red", Color.red, true, new Vector3(5, 5, 0));
-        player("Blue", Color.blue, false, new Vector3(25, 15, 0));
+        player("Red", Color.red, true, new Vector3(5, 5, 0), 2);
+        player("Blue", Color.blue, false, new Vector3(25, 15, 0), 6);
     }
 
     /// <summary>
@@ -35,9 +35,7 @@ public static class Scenes {
         GameObject game = new GameObject("Game");
         game.SetActive(false);
         game.AddComponent<GameTime>();
-        game.AddComponent<AIandUnitManager>();
         game.AddComponent<CheatMode>().debugging = true;
-        game.AddComponent<GameOverData>();
         game.AddComponent<Game.GameStatistics>();
         game.AddComponent<HealthBarGUI>().healthBarGraphics = new Texture();
         Tutorial hint = game.AddComponent<Tutorial>();
@@ -48,6 +46,9 @@ public static class Scenes {
         hint.forceCentre = true;
         game.AddComponent<Game.Level>().gameOverLevel = GAME_OVER;
         game.SetActive(true);
+        // These three outlive the level, each on an object of its own.
+        new GameObject("AI and unit manager").AddComponent<AIandUnitManager>();
+        new GameObject("Game over data").AddComponent<GameOverData>();
         new GameObject("Campaign").AddComponent<Campaign>();
     }
 
@@ -81,7 +82,7 @@ public static class Scenes {
         new GameObject("Map").AddComponent<PolygonBuilder>();
     }
 
-    public static Player player(string name, Color color, bool isLocal, Vector3 basePosition) {
+    public static Player player(string name, Color color, bool isLocal, Vector3 basePosition, float productionTime) {
         GameObject baseObject = new GameObject(name + " base");
         baseObject.transform.position = basePosition;
         GameObject playerObject = inactive(name, basePosition);
@@ -96,6 +97,7 @@ public static class Scenes {
             UnitType.Defender, UnitType.Detector
         };
         production.availableUnits = (UnitType[]) Enum.GetValues(typeof(UnitType));
+        production.productionTime = productionTime;
         playerObject.AddComponent<AIPlayer>().plan = AI.Plan.Deception;
         playerObject.SetActive(true);
         return player;

@@ -11,7 +11,7 @@ public class AIPlayer : MonoBehaviour {
     public AI.Plan plan;
     public float actionsPerSecond = 4;
 
-    private Blackboard blackboard = new Blackboard();
+    internal Blackboard blackboard = new Blackboard();
     private List<AbstractExpert> experts = new List<AbstractExpert>();
     private Dictionary<MobileUnit, EnemyUnit> enemyUnits = new Dictionary<MobileUnit, EnemyUnit>();
 

@@ -4,7 +4,8 @@ using Game;
 
 /// <summary>
 /// A player's queue of ten units. Every production time the first slot without a live unit gets
-/// one at the player's base, and a slot can be switched to another type, which takes a while.
+/// a new one at the player's base, in place of a dead one, and a slot can be switched to another
+/// type, which takes a while.
 /// </summary>
 public class Production : MonoBehaviour {
 
@@ -77,6 +78,9 @@ public class Production : MonoBehaviour {
         for (int i = 0; i < QUEUE_SIZE; i++) {
             MobileUnit built = units[i] as MobileUnit;
             if (built == null || !built.gameObject.activeSelf) {
+                if (built != null) {
+                    Destroy(built.gameObject);
+                }
                 string type = units[i].unitType().ToString();
                 GameObject unitObject = new GameObject(type);
                 unitObject.transform.position = player.getBaseNode().transform.position;

@@ -58,10 +58,15 @@ public abstract class MobileUnit : Unit {
     }
 
     public void setDestination(Vector3 destination) {
+        clearWaypoints();
+        waypoints = Map.Pathfinder.getInstance().getPath(transform.position, destination);
+    }
+
+    private void clearWaypoints() {
         foreach (GameObject waypoint in waypoints) {
             Destroy(waypoint);
         }
-        waypoints = Map.Pathfinder.getInstance().getPath(transform.position, destination);
+        waypoints.Clear();
     }
 
     public bool isMoving() {
@@ -99,6 +104,7 @@ public abstract class MobileUnit : Unit {
         health -= amount;
         if (health <= 0 && gameObject.activeSelf) {
             gameObject.SetActive(false);
+            clearWaypoints();
             GameStatistics.unitLost(player);
         }
     }

@@ -49,7 +49,11 @@ public class Object {
         List<Component> found = new List<Component>();
         foreach (GameObject gameObject in GameObject.all) {
             if (gameObject.activeSelf) {
-                found.AddRange(gameObject.components.FindAll(type.IsInstanceOfType));
+                foreach (Component component in gameObject.components) {
+                    if (type.IsInstanceOfType(component)) {
+                        found.Add(component);
+                    }
+                }
             }
         }
         Array array = Array.CreateInstance(type, found.Count);

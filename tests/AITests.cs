@@ -102,6 +102,14 @@ public class AITests {
         board.write(Blackboard.Field.EnemyUnits, new[] { seen(Scene.unit(players[1], UnitType.AttackerFast, 8, 5)), seen(detector) });
         steer(expert, board, unit, AI.Goal.Intercept);
         Assert.True(Vector3.Distance(unit.transform.position, detector.transform.position) < 0.01f);
+
+        // With every region held, a capturer goes for the enemy base by stealth, each time.
+        foreach (Polygon region in Object.FindObjectsOfType<Polygon>()) {
+            region.setControllingPlayer(players[0]);
+        }
+        steer(expert, board, unit, AI.Goal.Capture);
+        steer(expert, board, unit, AI.Goal.Capture);
+        Assert.True(Vector3.Distance(unit.transform.position, Scene.v(25, 15)) < 0.01f);
     }
 
     [Fact]

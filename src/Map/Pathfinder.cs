@@ -29,8 +29,8 @@ public class Pathfinder {
             points = aStar(startVertex, toVertex);
             PathfinderGraph.getInstance().clearTempData();
             
-			// Drops the start waypoint, and its object, when the second waypoint is reachable
-			// through a wide-enough corridor.
+			// Drops the start waypoint when the second waypoint is reachable through a wide-enough
+			// corridor.
 			if (points.Count > 1 && MapInspector.hasWideDirectLine(from, points[1].transform.position)) {
                 Object.Destroy(points[0]);
                 points.RemoveAt(0);

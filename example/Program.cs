@@ -36,7 +36,7 @@ public class Program : EventObserver {
                 Console.WriteLine("== GUI pass at game time " + GameTime.timeElapsed.ToString("0.0") + " s");
                 Host.runGUI();
             }
-            if (frame % 200 == 0) {
+            if (frame % 100 == 0) {
                 account.report();
             }
         }

@@ -117,15 +117,15 @@ public abstract class MobileUnit : Unit {
         if (!isMoving()) {
             return;
         }
-        Vector3 step = getCurrentDirection() * speed * GameTime.deltaTime;
         Vector3 toWaypoint = waypoints[0].transform.position - transform.position;
         toWaypoint.z = 0;
-        if (toWaypoint.magnitude <= step.magnitude) {
+        float step = speed * GameTime.deltaTime;
+        if (toWaypoint.magnitude <= step) {
             transform.position += toWaypoint;
             Destroy(waypoints[0]);
             waypoints.RemoveAt(0);
         } else {
-            transform.position += step;
+            transform.position += toWaypoint.normalized * step;
         }
     }
 }
@@ -141,10 +141,12 @@ public abstract class CombatUnit : MobileUnit {
     protected override void Update() {
         base.Update();
         MobileUnit target = null;
+        float targetDistance = 0;
         foreach (MobileUnit other in FindObjectsOfType<MobileUnit>()) {
-            if (other.player != player && isWithin(other, attackRange) && (target == null || 
-                Vector3.Distance(transform.position, other.transform.position) < Vector3.Distance(transform.position, target.transform.position))) {
+            float distance = Vector3.Distance(transform.position, other.transform.position);
+            if (other.player != player && distance <= attackRange && (target == null || distance < targetDistance)) {
                 target = other;
+                targetDistance = distance;
             }
         }
         if (target != null) {

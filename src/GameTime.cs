@@ -30,17 +30,17 @@ public class GameTime : MonoBehaviour {
     }
 
     /// <summary>
-    /// Doubles or halves within the 0.5 to 2 bounds. From 1, the steps are 0.5, 1 and 2.
+    /// Doubles or halves, stopping at the 0.5 to 2 bounds. From 1, the steps are 0.5, 1 and 2.
     /// </summary>
     public static void faster() {
         if (speed < MAX_SPEED) {
-            speed *= 2;
+            speed = System.Math.Min(speed * 2, MAX_SPEED);
         }
     }
 
     public static void slower() {
         if (speed > MIN_SPEED) {
-            speed /= 2;
+            speed = System.Math.Max(speed / 2, MIN_SPEED);
         }
     }
 

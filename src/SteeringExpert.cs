@@ -27,7 +27,7 @@ class SteeringExpert : AbstractUnitControlExpert {
     /// and it also reserves polygons so that two units don't target the same one.
     /// </summary>
     private Dictionary<Unit, Map.Polygon> unitToPolygon = new Dictionary<Unit, Map.Polygon>();
-    private float updateCaptureTime = 0f;
+    private Dictionary<Unit, float> updateCaptureTime = new Dictionary<Unit, float>();
 
     public SteeringExpert(Blackboard blackboard, float actionsPerSecond)
         : base(blackboard) {
@@ -56,6 +56,13 @@ class SteeringExpert : AbstractUnitControlExpert {
 
     private void runOneAction() {
         units = getActiveMobileUnits();
+        // A unit that died or left the army frees the polygon it reserved.
+        foreach (Unit reserver in new List<Unit>(unitToPolygon.Keys)) {
+            if (!units.Contains(reserver as MobileUnit)) {
+                unitToPolygon.Remove(reserver);
+                updateCaptureTime.Remove(reserver);
+            }
+        }
         if (units.Count == 0) {
             return;
         }
@@ -319,7 +326,7 @@ class SteeringExpert : AbstractUnitControlExpert {
         Area better = null;
         // The area chosen is the one whose nearer distance, to either the explorer or its
         // destination, is largest. With a start of 0, better stays null unless some area has a
-        // positive distance.
+        // positive distance; with none, the unit keeps its course.
         double betterDesirability = 0;
         for (int i = 0; i < unexplored.Count; i++) {
             Area current = unexplored[i];
@@ -330,6 +337,9 @@ class SteeringExpert : AbstractUnitControlExpert {
                 better = current;
                 betterDesirability = desirability;
             }
+        }
+        if (better == null) {
+            return;
         }
         unit.setDestination(better.Position);
         // This unit becomes the explorer that later units spread away from.
@@ -474,6 +484,8 @@ class SteeringExpert : AbstractUnitControlExpert {
             if (movementVector.magnitude == 0) {
                 movementVector.x = 1;
             }
+            // The sidestep is always a single unit long, and that spot is the one tested.
+            movementVector.Normalize();
             
             // The unit tries sidestepping one way, then the opposite way. If neither spot is
             // passable, it gives up and runs its normal goal.
@@ -483,8 +495,6 @@ class SteeringExpert : AbstractUnitControlExpert {
                     return false;
                 }
             }
-            // The sidestep is always a single unit long.
-            movementVector.Normalize();
             unit.setDestination(unit.transform.position + movementVector);
             AIDebug.showUnitDestination(unit, unit.transform.position + movementVector, new Color(.7f, .7f, 0));
             return true;
@@ -532,10 +542,12 @@ class SteeringExpert : AbstractUnitControlExpert {
     private bool isCapturingPolygon(MobileUnit unit) {
         Player me = blackboard.read(Blackboard.Field.Me) as Player;
         if (unitToPolygon.ContainsKey(unit) && unitToPolygon[unit].getControllingPlayer() != me && unit.isMoving()) {
-            // The capture target stays locked for about 2 seconds at a time. When the window
-            // expires, the target is re-evaluated on that call.
-            if (GameTime.timeElapsed > updateCaptureTime) {
-                updateCaptureTime = GameTime.timeElapsed + 2f;
+            // Each unit's capture target stays locked for about 2 seconds at a time. When its
+            // window expires, the target is re-evaluated on that call.
+            float lockedUntil;
+            updateCaptureTime.TryGetValue(unit, out lockedUntil);
+            if (GameTime.timeElapsed > lockedUntil) {
+                updateCaptureTime[unit] = GameTime.timeElapsed + 2f;
             } else {
                 AIDebug.showUnitDestination(unit, unitToPolygon[unit].transform.position, new Color(0, 0.6f, 0.6f));
                 return true;

@@ -46,11 +46,11 @@ public class Tutorial : MonoBehaviour, EventObserver {
     void Update() {
         if(hasTriggered) {
             // The delay runs down first and the display time only after it. Both use real frame
-            // time, so game speed does not stretch the hint.
+            // time for a level-load hint, and game time for any other trigger.
             if(delaySeconds > 0) {
-                delaySeconds -= Time.deltaTime;
+                delaySeconds -= deltaTime();
             } else if(durationSeconds > 0) {
-                durationSeconds -= Time.deltaTime;
+                durationSeconds -= deltaTime();
             }
         }
     }

@@ -87,6 +87,12 @@ public class AITests {
         Scene.walk(second);
         float[] heights = { first.transform.position.y, second.transform.position.y };
         Assert.Equal(new[] { 5f, 15f }, heights.OrderBy(y => y).Select(y => (float) Math.Round(y)));
+        // The upper one dies: its region is free for a new capturer.
+        (first.transform.position.y > second.transform.position.y ? first : second).gameObject.SetActive(false);
+        MobileUnit third = Scene.unit(players[0], UnitType.AttackerFast, 5, 14);
+        Scene.army(players[0], first, second, third);
+        steer(expert, board, third, AI.Goal.Capture);
+        Assert.True(Vector3.Distance(third.transform.position, Scene.v(5, 15)) < 0.01f);
 
         MobileUnit unit = Scene.unit(players[0], UnitType.AttackerFast, 5, 15);
         Scene.army(players[0], unit);

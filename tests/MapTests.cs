@@ -45,7 +45,9 @@ public class MapTests {
         Assert.True(Assert.Single(straight).transform.position == v(15, 15));
 
         int edges = PathfinderGraph.getInstance().getVertices().Sum(vertex => vertex.edges.Count);
+        int objects = Object.FindObjectsOfType<Transform>().Length;
         List<GameObject> around = Pathfinder.getInstance().getPath(v(5, 5), v(15, 5));
+        Assert.Equal(objects + around.Count, Object.FindObjectsOfType<Transform>().Length);
         Assert.True(around.Last().transform.position == v(15, 5));
         Vector3 from = v(5, 5);
         foreach (GameObject waypoint in around) {

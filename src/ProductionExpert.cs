@@ -59,8 +59,6 @@ class ProductionExpert : AbstractExpert {
             UnitType[] unitsNeeded = getTypesNeeded();
 
             foreach (UnitType unitTypeNeeded in unitsNeeded) {
-                string type_string = "" + unitTypeNeeded;
-
                 // Removing the matched unit means a duplicate needed entry has to find its own
                 // unit.
                 if (unitsOwned.Contains(unitTypeNeeded)) { //we have a unit of this type: it will stay in our queue

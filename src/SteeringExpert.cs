@@ -249,8 +249,7 @@ class SteeringExpert : AbstractUnitControlExpert {
             // A large sentinel distance means a missing enemy is never counted as near.
             return 99999;
         }
-        double dist = (unit.transform.position - enemy.getPosition()).magnitude;
-        return dist;
+        return (unit.transform.position - enemy.getPosition()).magnitude;
     }
 
     private double distanceToMyBase(Vector3 position) {

@@ -46,8 +46,7 @@ public abstract class MapInspector {
         Vector3 perpendicular = to - from;
         perpendicular = Quaternion.Euler(0, 0, 90) * perpendicular;
         perpendicular = perpendicular.normalized * 0.3f;
-        bool hasPath = (hasDirectLine(from + perpendicular, to + perpendicular) && hasDirectLine(from - perpendicular, to - perpendicular));
-        return hasPath;
+        return hasDirectLine(from + perpendicular, to + perpendicular) && hasDirectLine(from - perpendicular, to - perpendicular);
     }
 
     public static bool hasPath(Vector3 from, Vector3 to, List<Area> dangerousAreas) {
@@ -90,7 +89,7 @@ public abstract class MapInspector {
         position.z = 1;
         Vector3 direction = new Vector3(0, 0, -1);
         RaycastHit hit = new RaycastHit();
-        bool isBlocked = Physics.Raycast(position, direction, out hit, 1);
+        Physics.Raycast(position, direction, out hit, 1);
         // Hits on objects tagged Unit do not count as blocking.
         if (hit.collider == null || hit.collider.CompareTag("Unit")) {
             return false;

@@ -77,8 +77,7 @@ internal class PathfinderGraph {
     }
 
     private HashSet<Vertex> getAdjacentVertices(Polygon polygon, PolygonCorner[] corners) {
-		HashSet<Vertex> vertices = getAdjacentVertices(idToVertex[polygon.id], 4);
-        return vertices;
+		return getAdjacentVertices(idToVertex[polygon.id], 4);
     }
 
     private HashSet<Vertex> getAdjacentVertices(Vertex vertex, int maxDist) {

@@ -59,8 +59,7 @@ namespace Map {
                     int percent = (int) (100*polygonMagnitude/debugTotalMagnitude);
                     Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
                     Rect rect = new Rect(screenPos.x - 10, Screen.height - screenPos.y - 10, 20, 20);
-                    string p = string.Empty + percent + "%";
-                    GUI.Label(rect, p);
+                    GUI.Label(rect, percent + "%");
                 }                
             }
         }
@@ -124,10 +123,8 @@ namespace Map {
                 if (y == vertices[0]) {
                     return 1;
                 }
-                Vector3 v1 = x;
-                Vector3 v2 = y;
-                float angle1 = clockwiseAngle(awayFromPolygon, v1);
-                float angle2 = clockwiseAngle(awayFromPolygon, v2);
+                float angle1 = clockwiseAngle(awayFromPolygon, x);
+                float angle2 = clockwiseAngle(awayFromPolygon, y);
                 if (angle1 < angle2) {
                     return -1;
                 }

@@ -63,8 +63,8 @@ public class Tutorial : MonoBehaviour, EventObserver {
         // Maps design coordinates on a 960x600 layout to the screen. For example, x=480 on a
         // 1920-wide screen gives 480*1920/960 = 960. The multiply happens before the integer
         // divide.
-        int posX = (int) x * Screen.width / DEFAULT_WIDTH;
-        int posY = (int) y * Screen.height / DEFAULT_HEIGHT;
+        int posX = x * Screen.width / DEFAULT_WIDTH;
+        int posY = y * Screen.height / DEFAULT_HEIGHT;
         int width = Screen.width / 2;
         // Longer text gets a wider label, from half the screen up to five sixths.
         if (text.Length > 40) {

@@ -5,8 +5,8 @@ using UnityEngine;
 /// </summary>
 public class GameTime : MonoBehaviour {
 
-    public float maxSpeed = 2.0f;
-    public float minSpeed = 0.5f;
+    public float maxSpeed = MAX_SPEED;
+    public float minSpeed = MIN_SPEED;
     public float defaultSpeed = 1.0f;
     private static float speed = 1f;
 

@@ -69,7 +69,7 @@ public class GameStatistics : MonoBehaviour, EventObserver {
     void Update () {
         // Sampling starts only after both LevelLoaded and LevelStarted. startTime stays -1 until
         // LevelStarted.
-        if (startTime < 0 | !hasTriggered) {
+        if (startTime < 0 || !hasTriggered) {
             return;
         }
         timeToNextSample -= GameTime.deltaTime;

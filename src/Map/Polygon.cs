@@ -1,5 +1,4 @@
 using UnityEngine;
-using Map;
 using System;
 using Game;
 
